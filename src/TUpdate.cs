@@ -4,6 +4,7 @@ using System.Text;
 using System.Net;
 using System.IO;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace MailSend.Update
 {
@@ -16,7 +17,7 @@ namespace MailSend.Update
             
 
             string a = GetUrlText(new Uri("http://www.vendor.example/validate/ver.asp?softid=emailqunfa"), Encoding.Default, 30);
-            if (a!=null&&a!=""){if(Convert.ToDouble(a) > Var)
+            double v;if (a!=null&&a!=""&&double.TryParse(a,NumberStyles.Float,CultureInfo.InvariantCulture,out v)){if(v > Var)
             {
               MessageBox.Show(string.Format("软件已升级到 {0} 版，点击确定后软件将自动升级到最新版本。",a));
               try{System.Diagnostics.Process.Start(WebUrl);}catch{ }

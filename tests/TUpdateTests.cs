@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MailSend.Update.Tests
 {
-    // Runs the example against stubs/ver.py; needs xvfb-run and xdotool.
+    // Runs the example in a comma-decimal culture against stubs/ver.py; needs xvfb-run and xdotool.
     public class TUpdateTests
     {
         static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory, Log = Path.Combine(Dir, "update.log");
@@ -13,7 +13,7 @@ namespace MailSend.Update.Tests
         static Process Start(string file, string args, string proxy = null)
         {
             var i = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
-            if (proxy != null) i.EnvironmentVariables["http_proxy"] = proxy;
+            if (proxy != null) { i.EnvironmentVariables["http_proxy"] = proxy; i.EnvironmentVariables["LC_ALL"] = "de_DE"; }
             return Process.Start(i);
         }
 
@@ -47,7 +47,7 @@ namespace MailSend.Update.Tests
         [Fact]
         public void UpToDate()
         {
-            Assert.Contains("Version 6.1 is current.", Run("6.1"));
+            Assert.Contains("Version 6,1 is current.", Run("6.1"));
             Assert.False(File.Exists(Log));
         }
 
@@ -63,6 +63,7 @@ namespace MailSend.Update.Tests
         public void NoServer()
         {
             Run(null, "错误");
+            Run("6.x", "错误");
             Assert.False(File.Exists(Log));
         }
     }
