@@ -33,18 +33,16 @@ namespace MailSend.Update
 			WebResponse Response = null;
 			Stream ResponseStream = null;
 			StreamReader StreamReader = null;
-			string Ret;
 		
 			try {
-				HttpWebRequest request = (HttpWebRequest) WebRequest.Create(Uri);
+				WebRequest request = WebRequest.Create(Uri);
 				request.Timeout = TimeOut * 1000;
 				Response = request.GetResponse();
 				if(!Response.ContentType.ToLower().StartsWith("text/"))
 					return null;
 				ResponseStream = Response.GetResponseStream();
 				StreamReader = new StreamReader(ResponseStream, Coding);
-				Ret = StreamReader.ReadToEnd();
-				return Ret;
+				return StreamReader.ReadToEnd();
 			} catch(WebException) {
 				return null;
 			} catch(IOException) {
