@@ -16,10 +16,10 @@ namespace MailSend.Update
         {
             
 
-            string a = GetUrlText(new Uri("http://www.vendor.example/validate/ver.asp?softid=emailqunfa"), Encoding.Default, 30);
-            double v;if (a!=null&&a!=""&&double.TryParse(a,NumberStyles.Float,CultureInfo.InvariantCulture,out v)){if(v > Var)
+            string verText = GetUrlText(new Uri("http://www.vendor.example/validate/ver.asp?softid=emailqunfa"), Encoding.Default, 30);
+            double ver;if (verText!=null&&verText!=""&&double.TryParse(verText,NumberStyles.Float,CultureInfo.InvariantCulture,out ver)){if(ver > Var)
             {
-              MessageBox.Show(string.Format("软件已升级到 {0} 版，点击确定后软件将自动升级到最新版本。",a));
+              MessageBox.Show(string.Format("软件已升级到 {0} 版，点击确定后软件将自动升级到最新版本。",verText));
               try{System.Diagnostics.Process.Start(WebUrl);}catch{ }
               Execute(Application.StartupPath+"\\update.exe","http://download.downloads.example/yjqf_update.rar|" + Path.GetFileName( Application.ExecutablePath), null);
               Environment.Exit(0);
