@@ -7,17 +7,17 @@ from urllib.parse import urlsplit, parse_qs
 
 V = dict(a.split('=', 1) for a in sys.argv[2:])
 
-class H(BaseHTTPRequestHandler):
-    def do_GET(s):
-        u = urlsplit(s.path)
+class Handler(BaseHTTPRequestHandler):
+    def do_GET(self):
+        u = urlsplit(self.path)
         v = V.get(parse_qs(u.query).get('softid', [''])[0])
         if u.path != '/validate/ver.asp' or v is None:
-            return s.send_error(404)
-        s.send_response(200)
-        s.send_header('Content-Type', 'text/plain')
-        s.end_headers()
-        s.wfile.write(v.encode())
+            return self.send_error(404)
+        self.send_response(200)
+        self.send_header('Content-Type', 'text/plain')
+        self.end_headers()
+        self.wfile.write(v.encode())
 
-srv = HTTPServer(('127.0.0.1', int(sys.argv[1])), H)
+srv = HTTPServer(('127.0.0.1', int(sys.argv[1])), Handler)
 print(srv.server_port, flush=True)
 srv.serve_forever()
